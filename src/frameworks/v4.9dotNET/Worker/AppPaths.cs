@@ -22,7 +22,8 @@ public static class FileLogger
     {
         try
         {
-            File.AppendAllText(Path.Combine(AppPaths.LogDir, $"{DateTime.Now:yyyyMMdd}.log"), $"{DateTime.Now:HH:mm:ss} {message}\n");
+            var now = DateTime.Now;
+            File.AppendAllText(Path.Combine(AppPaths.LogDir, $"{now:yyyyMMdd}.log"), $"{now:HH:mm:ss} {message}\n");
         }
         catch { }
     }
